@@ -22,12 +22,11 @@ namespace ExampleParser.Tests
             return output.ToString();
         }
 
-        private string Write(string path, string text = "")
+        private void Write(string path, string text = "")
         {
             path = Path.Combine(root, path);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
-            return path;
         }
 
         [Fact]
