@@ -68,10 +68,10 @@ namespace ExampleParser
             if (!file.Exists) return;
             // The outputs sit next to the source with its extension swapped, so an existing
             // Foo.xml or Foo.html beside Foo.cs is overwritten.
-            var sourceFile   = Path.ChangeExtension(file.FullName,  ".xml"); // this is what goes to the file
-            var sourceFile_x = Path.ChangeExtension(file.Name,      ".xml"); // this is just for console output..
-            var htmlFile     = Path.ChangeExtension(file.FullName,  ".html"); // amd the html
-            var htmlFile_x   = Path.ChangeExtension(file.Name,      ".html"); // amd the html
+            var xmlFile      = Path.ChangeExtension(file.FullName,  ".xml"); // this is what goes to the file
+            var xmlName      = Path.ChangeExtension(file.Name,      ".xml"); // this is just for console output..
+            var htmlFile     = Path.ChangeExtension(file.FullName,  ".html"); // and the html
+            var htmlName     = Path.ChangeExtension(file.Name,      ".html"); // and the html
             var open_html    = "<pre>"; // little html opening tag
             var open_code    = "<code>"; // little code opening tag
             if (file.Extension.Equals(".cs"))
@@ -83,10 +83,10 @@ namespace ExampleParser
             if (file.Extension.Equals(".fs"))
                 open_code = "<code lang=\"fs\">"; // little code opening tag only for F# ofc
             using (var reader = file.OpenText())
-            using (var writer = new StreamWriter(sourceFile))
+            using (var writer = new StreamWriter(xmlFile))
             using (var hwriter = new StreamWriter(htmlFile))
             {
-                Console.WriteLine("Processing " + file.Name + ", creating " + sourceFile_x + " and " + htmlFile_x);
+                Console.WriteLine("Processing " + file.Name + ", creating " + xmlName + " and " + htmlName);
                 // Write rather than WriteLine keeps <example> and the opening code tag on one
                 // line, while each source line comes out on a line of its own.
                 writer.Write("<example>"); // open the xml example tags
