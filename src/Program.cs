@@ -14,7 +14,7 @@ namespace ExampleParser
             }
             // Building a DirectoryInfo does not check that the folder exists; ProcessDirectory
             // reports a folder that is not there.
-            var dir = default(DirectoryInfo);
+            DirectoryInfo dir;
             try
             {
                 dir = new DirectoryInfo(args[0]);
